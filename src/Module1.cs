@@ -35,6 +35,12 @@ internal static class Module1
 	}
 
 	[STAThread]
+	internal static unsafe int Main()
+	{
+		return WinMain(null, null, null, 0);
+	}
+
+	[STAThread]
 	internal static unsafe int WinMain(HINSTANCE__* hInstance, HINSTANCE__* hPrevInstance, sbyte* lpCmdLine, int nCmdShow)
 	{
 		Application.EnableVisualStyles();
