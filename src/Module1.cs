@@ -16,6 +16,34 @@ internal static class Module1
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern void hlSetBoolean(HLOption option, byte value);
 
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern byte hlPackageOpen(string lpFileName);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern uint hlPackageGetItemCount();
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern uint hlFolderGetCount(uint uiFolder);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern uint hlFolderGetItem(uint uiFolder, uint uiIndex);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern IntPtr hlItemGetName(uint uiItem);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern int hlItemGetType(uint uiItem);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern uint hlFileGetSize(uint uiItem);
+
 	internal static unsafe void ValidateFileProgressProc(void* pFile, uint uiBytesExtracted, uint uiBytesTotal, byte* pCancel)
 	{
 		// With no window instance, progress is dropped and pCancel is left untouched.
