@@ -18,6 +18,10 @@ internal static class Module1
 
 	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
+	internal static extern void hlSetVoid(HLOption option, IntPtr value);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
 	internal static extern byte hlPackageOpen(string lpFileName);
 
 	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
@@ -43,6 +47,18 @@ internal static class Module1
 	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
 	[SuppressUnmanagedCodeSecurity]
 	internal static extern uint hlFileGetSize(uint uiItem);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern byte hlItemExtract(uint uiItem, string lpPath);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern byte hlFileValidate(uint uiItem);
+
+	[DllImport("HLLib.dll", SetLastError = true, CallingConvention = CallingConvention.Cdecl)]
+	[SuppressUnmanagedCodeSecurity]
+	internal static extern byte hlPackageDefragment();
 
 	internal static unsafe void ValidateFileProgressProc(void* pFile, uint uiBytesExtracted, uint uiBytesTotal, byte* pCancel)
 	{

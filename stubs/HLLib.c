@@ -3,10 +3,9 @@
  * with only the calls the program makes, reading PAK packages for real; built by the build into
  * libHLLib.so, which Mono loads for HLLib.dll.
  *
- * A PAK package is a 12-byte header ("PACK", then the directory's offset and length as
- * little-endian 32-bit integers) and a directory of 64-byte entries: a 56-byte zero-padded path
- * with '/' between folders, then the file's offset and length. The folder tree is built from the
- * paths; every item has an index, the root folder being 0. One package is open at a time.
+ * A PAK package: "PACK", the directory's offset and length (32-bit, little-endian), and a
+ * directory of 64-byte entries: a 56-byte zero-padded path, then the file's offset and length.
+ * Every item has an index, the root folder being 0. One package is open at a time.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -15,21 +14,9 @@
 #include <unistd.h>
 #include <sys/stat.h>
 
-/* The options of HLOption in src/NativeTypes.cs. */
-enum
-{
-	HL_VERSION = 0,
-	HL_OVERWRITE_FILES = 1,
-	HL_PROC_VALIDATE_FILE_PROGRESS = 2,
-	HL_PROC_DEFRAGMENT_PROGRESS_EX = 3
-};
-
-/* Item types, as GCFTreeNode and GCFListViewItem take them. */
-enum
-{
-	HL_ITEM_FOLDER = 0,
-	HL_ITEM_FILE = 1
-};
+/* The options of HLOption in src/NativeTypes.cs, and the item types GCFTreeNode takes. */
+enum { HL_VERSION, HL_OVERWRITE_FILES, HL_PROC_VALIDATE_FILE_PROGRESS, HL_PROC_DEFRAGMENT_PROGRESS_EX };
+enum { HL_ITEM_FOLDER, HL_ITEM_FILE };
 
 /* The version of the interface this library implements, the one WinMain checks. */
 #define HL_INTERFACE_VERSION 33818112u
@@ -46,12 +33,8 @@ typedef struct
 {
 	char lpName[HL_NAME_LENGTH + 1];
 	int iType;
-	uint32_t uiOffset;
-	uint32_t uiSize;
-	uint32_t uiChildCount;
-	uint32_t uiFirstChild;
-	uint32_t uiLastChild;
-	uint32_t uiNextSibling;
+	uint32_t uiOffset, uiSize;
+	uint32_t uiChildCount, uiFirstChild, uiLastChild, uiNextSibling;
 } HLItem;
 
 typedef struct
@@ -60,7 +43,6 @@ typedef struct
 	char *lpPath;
 	uint8_t *lpDirectory;
 	uint32_t uiEntryCount;
-	uint32_t *lpEntryItems;
 	HLItem *lpItems;
 	uint32_t uiItemCount;
 } HLPackage;
@@ -78,7 +60,7 @@ uint32_t hlGetUnsignedInteger(int eOption)
 void hlSetBoolean(int eOption, uint8_t bValue)
 {
 	if(eOption == HL_OVERWRITE_FILES)
-		bOverwriteFiles = bValue != 0;
+		bOverwriteFiles = bValue;
 }
 
 void hlSetVoid(int eOption, void *pValue)
@@ -133,12 +115,10 @@ static void FreePackage(HLPackage *pPackage)
 		fclose(pPackage->pFile);
 	free(pPackage->lpPath);
 	free(pPackage->lpDirectory);
-	free(pPackage->lpEntryItems);
 	free(pPackage->lpItems);
 	memset(pPackage, 0, sizeof(HLPackage));
 }
 
-/* Reads the package at lpFileName into pPackage; answers 0 for a missing file or no package. */
 static int ReadPackage(HLPackage *pPackage, const char *lpFileName)
 {
 	uint8_t lpHeader[12];
@@ -152,7 +132,6 @@ static int ReadPackage(HLPackage *pPackage, const char *lpFileName)
 	uiDirectoryLength = ReadUInt32(lpHeader + 8);
 	pPackage->uiEntryCount = uiDirectoryLength / HL_ENTRY_LENGTH;
 	pPackage->lpDirectory = malloc(uiDirectoryLength + 1);
-	pPackage->lpEntryItems = malloc((pPackage->uiEntryCount + 1) * sizeof(uint32_t));
 	if(fseek(pPackage->pFile, ReadUInt32(lpHeader + 4), SEEK_SET) != 0 || fread(pPackage->lpDirectory, HL_ENTRY_LENGTH, pPackage->uiEntryCount, pPackage->pFile) != pPackage->uiEntryCount)
 		return 0;
 
@@ -166,7 +145,6 @@ static int ReadPackage(HLPackage *pPackage, const char *lpFileName)
 		uint32_t uiFolder = 0, uiItem;
 		const char *lpSlash;
 
-		/* Each folder on the path is found among the children, or added. */
 		while((lpSlash = memchr(lpName, '/', uiLength)) != NULL)
 		{
 			size_t uiPart = lpSlash - lpName;
@@ -187,7 +165,6 @@ static int ReadPackage(HLPackage *pPackage, const char *lpFileName)
 		uiItem = AddItem(pPackage, uiFolder, lpName, uiLength, HL_ITEM_FILE);
 		pPackage->lpItems[uiItem].uiOffset = ReadUInt32(lpEntry + HL_NAME_LENGTH);
 		pPackage->lpItems[uiItem].uiSize = ReadUInt32(lpEntry + HL_NAME_LENGTH + 4);
-		pPackage->lpEntryItems[i] = uiItem;
 	}
 	return 1;
 }
@@ -242,11 +219,8 @@ uint32_t hlFileGetSize(uint32_t uiItem)
 	return Package.lpItems[uiItem].uiSize;
 }
 
-/*
- * Reads a file's data in chunks, writing it to pOut where given and, when validating, calling the
- * validate proc after each chunk. Answers 0 when the data runs past the end of the package, a
- * write fails or the proc cancels.
- */
+/* Reads a file's data in chunks into pOut, if given; answers 0 when it runs past the end of the
+ * package, a write fails or the validate proc cancels. */
 static int ReadFileData(uint32_t uiItem, FILE *pOut, int bValidate)
 {
 	HLItem *pItem = &Package.lpItems[uiItem];
@@ -302,17 +276,14 @@ uint8_t hlItemExtract(uint32_t uiItem, const char *lpPath)
 	return fclose(pOut) == 0 && bExtracted;
 }
 
-/*
- * Writes the package anew into a temporary file, each file's data right after the previous one in
- * directory order, and the directory after them. The temporary file replaces the package only
- * when it finished and was not cancelled; then the package is closed, to be opened again.
- */
+/* Writes the package anew, the files' data without gaps in directory order, into a temporary
+ * file that replaces it only when finished and not cancelled; the package is then closed. */
 uint8_t hlPackageDefragment(void)
 {
 	char lpTempPath[4096];
 	uint8_t lpHeader[12], bCancel = 0;
 	uint64_t uiBytesDone = 0, uiBytesTotal = 0;
-	uint32_t i, uiOffset = sizeof(lpHeader);
+	uint32_t i, j, uiOffset = sizeof(lpHeader);
 	FILE *pOut;
 	int bDone = 1;
 
@@ -322,19 +293,22 @@ uint8_t hlPackageDefragment(void)
 	if((pOut = fopen(lpTempPath, "wb")) == NULL)
 		return 0;
 
-	for(i = 0; i < Package.uiEntryCount; i++)
-		uiBytesTotal += Package.lpItems[Package.lpEntryItems[i]].uiSize;
+	for(i = 0; i < Package.uiItemCount; i++)
+		uiBytesTotal += Package.lpItems[i].uiSize;
 	fseek(pOut, sizeof(lpHeader), SEEK_SET);
-	for(i = 0; i < Package.uiEntryCount && bDone && !bCancel; i++)
+	/* Files were added in directory order, so the j-th file is the j-th entry. */
+	for(i = 0, j = 0; i < Package.uiItemCount && bDone && !bCancel; i++)
 	{
-		HLItem *pItem = &Package.lpItems[Package.lpEntryItems[i]];
+		HLItem *pItem = &Package.lpItems[i];
 
-		bDone = ReadFileData(Package.lpEntryItems[i], pOut, 0);
-		WriteUInt32(Package.lpDirectory + i * HL_ENTRY_LENGTH + HL_NAME_LENGTH, uiOffset);
+		if(pItem->iType == HL_ITEM_FOLDER)
+			continue;
+		bDone = ReadFileData(i, pOut, 0);
+		WriteUInt32(Package.lpDirectory + j++ * HL_ENTRY_LENGTH + HL_NAME_LENGTH, uiOffset);
 		uiOffset += pItem->uiSize;
 		uiBytesDone += pItem->uiSize;
 		if(pDefragmentProgressExProc != NULL)
-			pDefragmentProgressExProc(pItem, i + 1, Package.uiEntryCount, uiBytesDone, uiBytesTotal, &bCancel);
+			pDefragmentProgressExProc(pItem, j, Package.uiEntryCount, uiBytesDone, uiBytesTotal, &bCancel);
 	}
 
 	memcpy(lpHeader, "PACK", 4);
@@ -345,11 +319,8 @@ uint8_t hlPackageDefragment(void)
 	bDone = fclose(pOut) == 0 && bDone;
 	if(!bDone)
 	{
-		/* The package stays as it was; its directory is read anew from the file. */
-		char *lpPath = strdup(Package.lpPath);
+		/* The package stays as it was; the new offsets in the directory are never read. */
 		remove(lpTempPath);
-		hlPackageOpen(lpPath);
-		free(lpPath);
 		return 0;
 	}
 

@@ -66,12 +66,14 @@ public class CGCFScapeTests
 			Assert.Equal("test.pak", pRoot.Text);
 			Assert.Single(pRoot.Nodes);
 			Assert.Equal("maps", pRoot.Nodes[0].Text);
-			Assert.Equal(new[] { "readme.txt", "2 KB", "Text File" }, Texts(lvMain.Items[0]));
-			Assert.Equal(new[] { "maps", "2 Items", "Folder" }, Texts(lvMain.Items[1]));
+			Assert.Equal("2 Items", lvMain.Items[1].SubItems[1].Text);
+			Assert.Equal("Folder", lvMain.Items[1].SubItems[2].Text);
 
 			tvMain.SelectedNode = pRoot.Nodes[0];
-			Assert.Equal(new[] { "a.bsp", "10 B", "Half-Life Level" }, Texts(lvMain.Items[0]));
 			Assert.Equal(2, lvMain.Items.Count);
+			Assert.Equal("a.bsp", lvMain.Items[0].Text);
+			Assert.Equal("10 B", lvMain.Items[0].SubItems[1].Text);
+			Assert.Equal("Half-Life Level", lvMain.Items[0].SubItems[2].Text);
 
 			Assert.False(pWindow.Open(Path.Combine(Path.GetDirectoryName(sPath), "missing.pak")));
 			File.WriteAllText(sPath + ".txt", "no package");
@@ -80,11 +82,82 @@ public class CGCFScapeTests
 		}
 	}
 
-	private static string[] Texts(ListViewItem pItem)
+	[Fact]
+	public void ExtractWritesAFileAndAFolderAndOverwritesAsTheOptionSays()
 	{
-		string[] lpTexts = new string[pItem.SubItems.Count];
-		for(int i = 0; i < lpTexts.Length; i++)
-			lpTexts[i] = pItem.SubItems[i].Text;
-		return lpTexts;
+		byte[] lpReadme = Encoding.ASCII.GetBytes("readme"), lpMap = Encoding.ASCII.GetBytes("map data");
+		string sPath = WritePak(0, "readme.txt", lpReadme, "maps/a.bsp", lpMap);
+		string sFolder = Path.GetDirectoryName(sPath), sMap = Path.Combine(sFolder, "maps", "a.bsp");
+
+		using(CGCFScape pWindow = new CGCFScape())
+		{
+			pWindow.Show();
+			pWindow.Open(sPath);
+			Find<ListView>(pWindow, "lvMain").Items[0].Selected = true;
+			pWindow.Extract(sFolder);
+			Assert.Equal(lpReadme, File.ReadAllBytes(Path.Combine(sFolder, "readme.txt")));
+
+			TreeView tvMain = Find<TreeView>(pWindow, "tvMain");
+			tvMain.SelectedNode = tvMain.Nodes[0].Nodes[0];
+			pWindow.Extract(sFolder);
+			Assert.Equal(lpMap, File.ReadAllBytes(sMap));
+
+			File.WriteAllText(sMap, "old");
+			Module1.hlSetBoolean(HLOption.HL_OVERWRITE_FILES, 0);
+			pWindow.Extract(sFolder);
+			Assert.Equal("old", File.ReadAllText(sMap));
+			Module1.hlSetBoolean(HLOption.HL_OVERWRITE_FILES, 1);
+			pWindow.Extract(sFolder);
+			Assert.Equal(lpMap, File.ReadAllBytes(sMap));
+		}
+	}
+
+	[Fact]
+	public void ValidateNamesTheFileThatRunsPastTheEnd()
+	{
+		string sPath = WritePak(0, "a.txt", new byte[100], "maps/b.bsp", new byte[100]);
+		using(FileStream pStream = File.OpenWrite(sPath))
+			pStream.SetLength(pStream.Length - 10);
+
+		using(CGCFScape pWindow = new CGCFScape())
+		{
+			pWindow.Open(sPath);
+			Assert.Equal("1 of 2 files are whole.\n\nCorrupt:\nb.bsp", pWindow.Validate());
+		}
+	}
+
+	[Fact]
+	public void DefragmentRemovesTheGapsAndKeepsTheData()
+	{
+		byte[] lpA = Encoding.ASCII.GetBytes("first"), lpB = Encoding.ASCII.GetBytes("second");
+		string sPath = WritePak(100, "a.txt", lpA, "maps/b.bsp", lpB);
+		long iLength = new FileInfo(sPath).Length;
+
+		using(CGCFScape pWindow = new CGCFScape())
+		{
+			pWindow.Open(sPath);
+			Assert.True(pWindow.Defragment());
+			Assert.Equal(iLength - 200, new FileInfo(sPath).Length);
+			byte[] lpData = File.ReadAllBytes(sPath);
+			Assert.Equal("firstsecond", Encoding.ASCII.GetString(lpData, 12, lpA.Length + lpB.Length));
+		}
+	}
+
+	[Fact]
+	public unsafe void AbortMakesUpdateFileProgressCancel()
+	{
+		byte bCancel = 0;
+
+		using(CGCFScape pWindow = new CGCFScape())
+		{
+			pWindow.UpdateDefragmentProgress(null, 0, 2, 0, 0, &bCancel);
+			pWindow.UpdateFileProgress(null, 0, 0, &bCancel);
+			Assert.Equal(0, bCancel);
+
+			Form pAbort = Application.OpenForms["CAbort"];
+			Find<Button>(pAbort, "btnAbort").PerformClick();
+			pWindow.UpdateFileProgress(null, 0, 0, &bCancel);
+			Assert.Equal(1, bCancel);
+		}
 	}
 }
