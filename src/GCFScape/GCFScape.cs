@@ -49,8 +49,6 @@ namespace GCFScape
 
 		private void InitializeComponent()
 		{
-			System.Reflection.Assembly myAssembly = System.Reflection.Assembly.GetAssembly(this.GetType());
-
 			this.btnAbort = new System.Windows.Forms.Button();
 			this.lblAbort = new System.Windows.Forms.Label();
 			this.proMain = new System.Windows.Forms.ProgressBar();
@@ -92,7 +90,7 @@ namespace GCFScape
 																		  this.lblAbort,
 																		  this.btnAbort});
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
-			this.Icon = (System.Drawing.Icon)((System.Resources.ResourceManager)(new System.Resources.ResourceManager("GCFScape.CAbort", myAssembly))).GetObject("$this.Icon");
+			this.Icon = (System.Drawing.Icon)new System.Resources.ResourceManager("GCFScape.CAbort", System.Reflection.Assembly.GetAssembly(this.GetType())).GetObject("$this.Icon");
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "CAbort";
