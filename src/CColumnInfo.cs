@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 using System;
 
 /* ======================================================
@@ -15,11 +14,7 @@ public class CColumnInfo
 	private string pName;
 	private ColumnHeader pHeader;
 
-	/// <summary>
-	/// The U1 marshalling attributes make the bool a single byte when it crosses into unmanaged
-	/// code.
-	/// </summary>
-	public CColumnInfo( [MarshalAs(UnmanagedType.U1)] bool bVisible, int iIndex, string pName)
+	public CColumnInfo(bool bVisible, int iIndex, string pName)
 	{
 		this.bVisible = bVisible;
 		this.iIndex = iIndex;
@@ -27,7 +22,7 @@ public class CColumnInfo
 		this.pHeader = null;
 	}
 
-	public CColumnInfo([MarshalAs(UnmanagedType.U1)] bool bVisible, string pName)
+	public CColumnInfo(bool bVisible, string pName)
 	{
 		this.bVisible = bVisible;
 		this.iIndex = -1;
@@ -37,12 +32,10 @@ public class CColumnInfo
 
 	public bool Visible
 	{
-		[return: MarshalAs(UnmanagedType.U1)]
 		get
 		{
 			return bVisible;
 		}
-		[param: MarshalAs(UnmanagedType.U1)]
 		set
 		{
 			bVisible = value;

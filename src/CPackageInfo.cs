@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Runtime.InteropServices;
 
 /// <summary>
 /// Column settings for one package type. Persistent entries outlive Clear so visibility choices
@@ -128,7 +127,7 @@ public class CPackageInfo
 	/// Updates visibility of an existing name in place rather than adding a duplicate; new entries
 	/// get index -1 until Add activates them.
 	/// </summary>
-	public void AddPersistent(string pName, [MarshalAs(UnmanagedType.U1)] bool bVisible)
+	public void AddPersistent(string pName, bool bVisible)
 	{
 		for (int i = 0; i < pPersistentInfo.Count; i++)
 		{
